@@ -40,8 +40,8 @@ namespace SUSReport
 
 			TextBox temptb1 = (TextBox) e.Item.Cells[1].FindControl("IP");
 			string strIP = temptb1.Text;
-			this.dsClientNodes1.Tables["susClientNodes"].Rows[e.Item.ItemIndex]["CompName"] = strCompName;
-			this.dsClientNodes1.Tables["susClientNodes"].Rows[e.Item.ItemIndex]["CompLastIP"] = strIP;
+			this.dsClientNodes1.Tables["susClientNodes"].Rows[e.Item.DataSetIndex]["CompName"] = strCompName;
+			this.dsClientNodes1.Tables["susClientNodes"].Rows[e.Item.DataSetIndex]["CompLastIP"] = strIP;
 			DataSet newDS1 = dsClientNodes1.GetChanges(DataRowState.Modified);
 			daClientNodes.Update(newDS1,"susClientNodes");
 			dsClientNodes1.AcceptChanges();

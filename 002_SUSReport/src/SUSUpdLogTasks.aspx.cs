@@ -47,8 +47,8 @@ namespace SUSReport
 
 			TextBox temptb1 = (TextBox) e.Item.Cells[1].FindControl("LogPath");
 			string strLogPath = temptb1.Text;
-			this.dsLogTasks1.Tables["susLogTasks"].Rows[e.Item.ItemIndex]["susHost"] = strHost;
-			this.dsLogTasks1.Tables["susLogTasks"].Rows[e.Item.ItemIndex]["susLogPath"] = strLogPath;
+			this.dsLogTasks1.Tables["susLogTasks"].Rows[e.Item.DataSetIndex]["susHost"] = strHost;
+			this.dsLogTasks1.Tables["susLogTasks"].Rows[e.Item.DataSetIndex]["susLogPath"] = strLogPath;
 			DataSet newDS1 = dsLogTasks1.GetChanges(DataRowState.Modified);
 			daSUSTasks.Update(newDS1,"susLogTasks");
 			dsLogTasks1.AcceptChanges();
@@ -80,6 +80,7 @@ namespace SUSReport
 		protected System.Data.SqlClient.SqlConnection conSQL;
 		protected System.Data.SqlClient.SqlDataAdapter daSUSTasks;
 		protected System.Data.SqlClient.SqlCommand sqlSelectCommand1;
+		protected System.Data.SqlClient.SqlCommand sqlUpdateCommand1;
 		protected dsLogTasks dsLogTasks1;
 		protected System.Web.UI.WebControls.DataGrid dgSUSTasks;
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
@@ -118,6 +119,7 @@ namespace SUSReport
 			this.conSQL = new System.Data.SqlClient.SqlConnection();
 			this.daSUSTasks = new System.Data.SqlClient.SqlDataAdapter();
 			this.sqlSelectCommand1 = new System.Data.SqlClient.SqlCommand();
+			this.sqlUpdateCommand1 = new System.Data.SqlClient.SqlCommand();
 			this.dsLogTasks1 = new dsLogTasks();
 			((System.ComponentModel.ISupportInitialize)(this.dsLogTasks1)).BeginInit();
 			// 
@@ -138,6 +140,15 @@ namespace SUSReport
 			// 
 			this.sqlSelectCommand1.CommandText = "SELECT susLogTaskID, susHost, susLogPath FROM susLogTasks";
 			this.sqlSelectCommand1.Connection = this.conSQL;
+			// 
+			// sqlUpdateCommand1
+			// 
+			this.daSUSTasks.UpdateCommand = this.sqlUpdateCommand1;
+			this.sqlUpdateCommand1.CommandText = "UPDATE susLogTasks SET susHost = @susHost, susLogPath = @susLogPath WHERE (susLogTaskID = @Original_susLogTaskID)";
+			this.sqlUpdateCommand1.Connection = this.conSQL;
+			this.sqlUpdateCommand1.Parameters.Add(new System.Data.SqlClient.SqlParameter("@susHost", System.Data.SqlDbType.NVarChar, 255, "susHost"));
+			this.sqlUpdateCommand1.Parameters.Add(new System.Data.SqlClient.SqlParameter("@susLogPath", System.Data.SqlDbType.NVarChar, 255, "susLogPath"));
+			this.sqlUpdateCommand1.Parameters.Add(new System.Data.SqlClient.SqlParameter("@Original_susLogTaskID", System.Data.SqlDbType.Int, 4, System.Data.ParameterDirection.Input, false, ((System.Byte)(10)), ((System.Byte)(0)), "susLogTaskID", System.Data.DataRowVersion.Original, null));
 			// 
 			// dsLogTasks1
 			// 
