@@ -351,7 +351,7 @@ namespace SUSReportingSvc
 				string[] directoryFiles = Directory.GetFiles(sDirPath);
 				foreach (string file in directoryFiles)
 				{
-					char[] charSeparators = new char[] {'\\'};
+					char[] charSeparators = new char[] {'\\', '/'};
 					string[] memberList = file.Split(charSeparators);
 					string sFileName = memberList[memberList.Length - 1].ToString();
 					// The host prefix keeps same-named logs from different hosts apart, e.g.
@@ -380,7 +380,7 @@ namespace SUSReportingSvc
 
 		private string GetFileNameFromPath(string sFilePath)
 		{
-			char[] charSeparators = new char[] {'\\'};
+			char[] charSeparators = new char[] {'\\', '/'};
 			string[] memberList = sFilePath.Split(charSeparators);
 			string sFileName = memberList[memberList.Length - 1].ToString();
 			return sFileName;
@@ -481,13 +481,12 @@ namespace SUSReportingSvc
 					{
 						// ***** Write the data to a database table *****
 						GetIPFromLog(s);
-						// Date, time and IP are read from the undecoded line so that spaces
-						// decoded from %20 cannot shift those fields.
+						// Fields are split from the undecoded line and only the query is decoded, so
+						// spaces decoded from %20 can neither shift the fields nor cut the query.
 						dtLogDate = GetDateFromLog(s);
 						dtLogTime = GetTimeFromLog(s);
-						string sCleanLog = ConvertASCII2Text(s);
-						string[] sLogData = sCleanLog.Split();
-						GetSusEntries(sLogData[iURIQueryField], sFileName, idbLogFile);
+						string[] sLogData = s.Split();
+						GetSusEntries(ConvertASCII2Text(sLogData[iURIQueryField]), sFileName, idbLogFile);
 						iLogCount++;
 					}
 				}
