@@ -4,7 +4,7 @@
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 port=${1:-8080}
-run="$here/../.run/site-$port"
+run="$(cd "$here/.." && pwd)/.run/site-$port"
 mkdir -p "$run"
 "$here/../stubs/SqlServer/start.sh"
 [ -f "$run/nginx.pid" ] && kill "$(cat "$run/nginx.pid")" 2>/dev/null || true
