@@ -26,7 +26,7 @@ public class ServiceTests : IDisposable
         File.Copy(Path.Combine(build, "SUSRptSvc.exe"), Path.Combine(app, "SUSRptSvc.exe"));
         File.WriteAllText(Path.Combine(app, "SUSRptSvc.exe.config"), File.ReadAllText(Path.Combine(build, "SUSRptSvc.exe.config"))
             .Replace("/var/tmp/SUSRptSvc/Temp", dir + "/temp").Replace("/var/tmp/SUSRptSvc/Processed", dir + "/proc")
-            .Replace("\"true\"", "\"" + deleteAfterProc.ToString().ToLower() + "\"")
+            .Replace("\"DeleteAfterProc\" value=\"true\"", "\"DeleteAfterProc\" value=\"" + deleteAfterProc.ToString().ToLower() + "\"")
             .Replace("\"300\"", "\"1\"").Replace("\"600\"", "\"1\""));
         Harness.Run(Path.Combine(Harness.Root, "003_SUSReportingSvc/start.sh"), app, new Dictionary<string, string> { ["SUS_REMOTE_REGISTRY"] = registry });
     }
