@@ -64,7 +64,10 @@ class TdsSession
                 Send(((MemoryStream)reply.BaseStream).ToArray());
             }
         }
-        catch (IOException) { }
+        catch (Exception e)
+        {
+            if (!(e is IOException)) Console.Error.WriteLine(e);
+        }
         finally
         {
             db?.Dispose();
