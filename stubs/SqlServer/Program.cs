@@ -52,12 +52,13 @@ class TdsSession
                 byte[] message = ReadMessage(out type);
                 if (message == null) break;
                 var reply = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
+                int start = type == 0x01 || type == 0x03 ? SkipHeaders(message) : 0;
                 switch (type)
                 {
                     case 0x12: PreLogin(reply); break;
                     case 0x10: Login(reply); break;
-                    case 0x01: Execute(reply, Encoding.Unicode.GetString(message, SkipHeaders(message), message.Length - SkipHeaders(message)), new List<MySqlParameter>(), false); break;
-                    case 0x03: Rpc(reply, new BinaryReader(new MemoryStream(message, SkipHeaders(message), message.Length - SkipHeaders(message)), Encoding.Unicode)); break;
+                    case 0x01: Execute(reply, Encoding.Unicode.GetString(message, start, message.Length - start), new List<MySqlParameter>(), false); break;
+                    case 0x03: Rpc(reply, new BinaryReader(new MemoryStream(message, start, message.Length - start), Encoding.Unicode)); break;
                     case 0x06: Done(reply, 0xFD, 0x20, 0); break;
                     default: Done(reply, 0xFD, 0, 0); break;
                 }
@@ -191,9 +192,8 @@ class TdsSession
             values.Add(value);
             if (name.Length > 0) parameters.Add(new MySqlParameter(name, value));
         }
-        string sql = procedure ?? (string)values[0];
-        if (procedure != null)
-            sql = "CALL " + procedure + "(" + string.Join(", ", parameters.ConvertAll(p => p.ParameterName)) + ")";
+        string sql = procedure == null ? (string)values[0]
+            : "CALL " + procedure + "(" + string.Join(", ", parameters.ConvertAll(p => p.ParameterName)) + ")";
         if (Execute(w, sql, parameters, true))
         {
             w.Write((byte)0x79);
