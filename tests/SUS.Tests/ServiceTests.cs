@@ -27,7 +27,7 @@ public class ServiceTests : IDisposable
         File.WriteAllText(Path.Combine(app, "SUSRptSvc.exe.config"), File.ReadAllText(Path.Combine(build, "SUSRptSvc.exe.config"))
             .Replace("/var/tmp/SUSRptSvc/Temp", dir + "/temp").Replace("/var/tmp/SUSRptSvc/Processed", dir + "/proc")
             .Replace("\"DeleteAfterProc\" value=\"true\"", "\"DeleteAfterProc\" value=\"" + deleteAfterProc.ToString().ToLower() + "\"")
-            .Replace("\"300\"", "\"1\"").Replace("\"600\"", "\"1\""));
+            .Replace("\"300\"", "\"1\"").Replace("\"600\"", "\"3\""));
         Harness.Run(Path.Combine(Harness.Root, "003_SUSReportingSvc/start.sh"), app, new Dictionary<string, string> { ["SUS_REMOTE_REGISTRY"] = registry });
     }
 
@@ -89,11 +89,13 @@ public class ServiceTests : IDisposable
     {
         foreach (var (ip, susid) in new[] { ("192.0.2.10", "05ab0010"), ("192.0.2.11", "0000ff01"), ("192.0.2.12", "0000ff02") })
             Db.AddClient(null, susid, ip);
+        Directory.CreateDirectory(dir + "/temp"); // the import cycle, which reads it, keeps running
+        Start();
+        Thread.Sleep(1000);
         SusIdTests.AddKey(registry, "192.0.2.10", "software/microsoft/windows/currentversion/windowsupdate", "PingID", "bytearray", "BasAEA==");
         SusIdTests.AddKey(registry, "192.0.2.10", "system/currentcontrolset/control/computername/activecomputername", "ComputerName", "string", "WS10");
         SusIdTests.AddKey(registry, "192.0.2.11", "software/microsoft/windows/currentversion/windowsupdate", "PingID", "bytearray", "BasAEA==");
         SusIdTests.AddKey(registry, "192.0.2.11", "system/currentcontrolset/control/computername/activecomputername", "ComputerName", "string", "WS11");
-        Start();
         WaitFor(() => Count("susClientNodes WHERE CompName IS NOT NULL") > 0);
         Thread.Sleep(3000);
         Assert.Equal("05ab0010 WS10", string.Join("|", Db.Rows("SELECT CompSUSID, CompName FROM susClientNodes WHERE CompName IS NOT NULL").Select(r => string.Join(" ", r))));

@@ -207,7 +207,10 @@ namespace SUSReportingSvc
 			// negative value throws here.
 			tmSUSRptSvc.Interval = (Convert.ToInt32(System.Configuration.ConfigurationSettings.AppSettings.Get("Timer.Interval")) * 1000);
 			tmCompLookup.Enabled = Convert.ToBoolean(System.Configuration.ConfigurationSettings.AppSettings.Get("ComputerNameLookupEnabled"));
-			tmCompLookup.Interval = (Convert.ToInt32(System.Configuration.ConfigurationSettings.AppSettings.Get("CompTimer.Interval")) * 1000);
+			// Setting the Interval restarts the timer's count, so an unchanged one is left alone.
+			double dCompInterval = (Convert.ToInt32(System.Configuration.ConfigurationSettings.AppSettings.Get("CompTimer.Interval")) * 1000);
+			if (tmCompLookup.Interval != dCompInterval)
+				tmCompLookup.Interval = dCompInterval;
 			// all vars using System.Configuration.ConfigurationSettings.AppSettings.Get(name) for AppSettings must reside in app.config
 		}
 
