@@ -56,9 +56,10 @@ public class ServiceTests : IDisposable
     [InlineData(false)]
     public void ImportsTheLogsOfEachTask(bool deleteAfterProc)
     {
+        Start(deleteAfterProc);
+        Thread.Sleep(4000); // past the first import cycle, run with no task and no temp folder, as on a new install
         Db.Exec("INSERT INTO susLogTasks (susHost, susLogPath) VALUES ('web1', @p0)", logs);
         WriteLog("ex1.log", Report1, "2026-12-01 10:01:00 192.0.2.12 GET /content/other.cab - 200", Report2);
-        Start(deleteAfterProc);
         WaitFor(() => Count("susLogEntry") == 2);
         Assert.Equal("web1_ex1.log", Db.Scalar("SELECT susLogName FROM susLogs"));
         Assert.Equal("1 2026-12-01 05ab0010 192.0.2.10 C I s 4.0 en hello world item1 0",
@@ -89,7 +90,6 @@ public class ServiceTests : IDisposable
     {
         foreach (var (ip, susid) in new[] { ("192.0.2.10", "05ab0010"), ("192.0.2.11", "0000ff01"), ("192.0.2.12", "0000ff02") })
             Db.AddClient(null, susid, ip);
-        Directory.CreateDirectory(dir + "/temp"); // the import cycle, which reads it, keeps running
         Start();
         Thread.Sleep(1000);
         SusIdTests.AddKey(registry, "192.0.2.10", "software/microsoft/windows/currentversion/windowsupdate", "PingID", "bytearray", "BasAEA==");

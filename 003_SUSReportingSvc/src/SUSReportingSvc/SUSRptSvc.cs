@@ -299,7 +299,8 @@ namespace SUSReportingSvc
 		private void GetFilesinDir()
 		{
             // Every file in the temp folder is processed, including files left there by an earlier
-            // cycle.
+            // cycle. The folder is made first, as on a new install no log has been copied there yet.
+            CheckFolder(sTempDir);
             string[] directoryFiles = Directory.GetFiles(sTempDir);
 			foreach (string file in directoryFiles)
 			{
