@@ -61,11 +61,17 @@ namespace SUSReport
 			// filled here, only the command is run.
 			daSusRpt.SelectCommand = oCommand;
 			// The connection is opened and closed around each query, so each of the four counts
-			// uses its own open; if ExecuteScalar throws, Close is skipped and the connection
-			// stays open.
+			// uses its own open; it is closed even if ExecuteScalar throws.
 			conSQL.Open();
-			object o = oCommand.ExecuteScalar();
-			conSQL.Close();
+			object o;
+			try
+			{
+				o = oCommand.ExecuteScalar();
+			}
+			finally
+			{
+				conSQL.Close();
+			}
 
 			// COUNT always returns one row, so o is not null for the queries in GetValues.
 			string sRetVal = o.ToString();

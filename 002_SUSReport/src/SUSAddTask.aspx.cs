@@ -33,8 +33,12 @@ namespace SUSReport
 
         private void btnAdd_Click(object sender, System.EventArgs e)
         {
+            // Nothing is stored unless both required fields were filled in, whether or not the
+            // browser ran the validators.
+            if (!Page.IsValid)
+                return;
             // Values come from the raw posted form rather than the TextBox controls, so a missing
-            // field arrives as null and is stored as an empty string below.
+            // field arrives as null and is passed on as an empty string below.
             string strHost = Request.Form["txtHost"];
             string strLogPath = Request.Form["txtLogPath"];
             System.Data.SqlClient.SqlCommand sqlCmd = new System.Data.SqlClient.SqlCommand();
@@ -46,11 +50,16 @@ namespace SUSReport
             sqlCmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@susLogPath", strLogPath == null ? "" : strLogPath));
             sqlCmd.Connection = conSQL;
 
-            // The open connection is closed only when the insert succeeds; an exception from
-            // ExecuteNonQuery skips Close.
+            // The open connection is closed whether or not the insert succeeds.
             conSQL.Open();
-            sqlCmd.ExecuteNonQuery();
-            conSQL.Close();
+            try
+            {
+                sqlCmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                conSQL.Close();
+            }
             // Fields are cleared only after a successful insert, so a failed insert leaves the
             // typed values in place.
             txtHost.Text = "";

@@ -101,6 +101,8 @@ namespace SUSReport
 
 		private void btnSearch_Click(object sender, System.EventArgs e)
 		{
+			// A new search starts on its first page; the old index may point past its last one.
+			dgSUSEntries.CurrentPageIndex = 0;
 			SetOptions();
 			BindDG();
 		}

@@ -70,10 +70,17 @@ namespace SUSReport
 			sqlDeliteCommand.Parameters.Add("@susLogTaskID", SqlDbType.Int).Value = isusTaskID;
 			sqlDeliteCommand.Connection = conSQL;
 			conSQL.Open();
-			sqlDeliteCommand.ExecuteNonQuery();
-			conSQL.Close();
-			BindDG();
+			try
+			{
+				sqlDeliteCommand.ExecuteNonQuery();
+			}
+			finally
+			{
+				conSQL.Close();
+			}
+			// The edit row is left before binding, as the rows below the deleted one move up.
 			dgSUSTasks.EditItemIndex = -1;
+			BindDG();
 
 		}
 

@@ -74,6 +74,8 @@ public class SiteTests
         Assert.Equal(new[] { "S05" }, Regex.Matches(Search("ClientSUSID", "eq", "S05", "10"), @"<td>(S\d\d)</td>").Select(m => m.Groups[1].Value));
         Assert.Equal(25, Count(Search("ClientSUSID", "dneq", "S05", "25"), @"<td>S\d\d</td>"));
         Assert.Equal(4, Count(browser.PostBack("2", 0, ("cmbSearchField", "ClientSUSID"), ("cmbOperator", "dneq"), ("txtKeyword", "S05"), ("cmbPageSize", "25")), @"<td>S\d\d</td>"));
+        // A new search from the second page, with fewer results, starts again on the first.
+        Assert.Equal(1, Count(browser.PostBack(null, 0, ("cmbSearchField", "ClientSUSID"), ("cmbOperator", "eq"), ("txtKeyword", "S05"), ("cmbPageSize", "25"), ("btnSearch", "Search")), @"<td>S05</td>"));
         Assert.Equal(10, Count(Search("ClientSUSID", "IsLike", "S1", "50"), @"<td>S1\d</td>"));
     }
 
@@ -101,6 +103,12 @@ public class SiteTests
         browser.PostBack(null, 0, ("custom_action", "delete"), ("custom_deleteID", "1"));
         Assert.DoesNotContain("web1", browser.Page);
         Assert.Equal(2, Db.Scalar("SELECT susLogTaskID FROM susLogTasks"));
+        for (int i = 3; i <= 12; i++) Db.Exec("INSERT INTO susLogTasks (susHost, susLogPath) VALUES (@p0, '/p')", "web" + i);
+        browser.Get("SUSUpdLogTasks.aspx");
+        browser.PostBack("2");
+        browser.PostBack("Edit", 0);
+        browser.PostBack("Update", 0, (browser.FieldName("Host"), "web13"), (browser.FieldName("LogPath"), "/d"));
+        Assert.Equal("2 web3 /c|12 web13 /d", string.Join("|", Db.Rows("SELECT susLogTaskID, susHost, susLogPath FROM susLogTasks WHERE susLogTaskID IN (2, 12)").Select(r => string.Join(" ", r))));
     }
 
     [Fact]
