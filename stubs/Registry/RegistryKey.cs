@@ -42,6 +42,11 @@ namespace Microsoft.Win32
             return OpenSubKey(name);
         }
 
+        // Nothing is held open here, so there is nothing to release.
+        public void Close()
+        {
+        }
+
         public object GetValue(string name)
         {
             string sValues = Path.Combine(sFolder, "values.xml");

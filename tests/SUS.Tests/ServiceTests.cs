@@ -49,7 +49,7 @@ public class ServiceTests : IDisposable
         File.WriteAllText(Path.Combine(logs, name), "#Software: IIS\r\n#Fields: date time c-ip cs-method cs-uri-stem cs-uri-query sc-status\r\n" + string.Join("\r\n", lines) + "\r\n");
 
     const string Report1 = "2026-12-01 10:00:00 192.0.2.10 GET /wutrack.bin V=4.0&U=05ab0010&C=c&A=i&I=item1&P=s&L=en&S=0&M=hello%20world 200";
-    const string Report2 = "2026-12-01 10:05:00 192.0.2.11 GET /wutrack.bin V=4.1&U=0000ff01&C=c&A=d&I=item2&P=f&L=de&S=80070005&M=none 200";
+    const string Report2 = "2026-12-01 10:05:00 192.0.2.11 GET /wutrack.bin V=4.1&U=0000ff01&C=c&A=d&I=item2&P=f&L=de&S=80070005&&M=none& 200";
 
     [Theory]
     [InlineData(true)]
@@ -80,8 +80,10 @@ public class ServiceTests : IDisposable
         Assert.Equal(1, Count("susLogEntry"));
         WriteLog("ex1.log", Report1, Report2);
         WaitFor(() => Count("susLogEntry") == 2);
+        Db.Exec("UPDATE susLogEntry SET ClientMessage = 'kept'");
         Thread.Sleep(3000);
         Assert.Equal(2, Count("susLogEntry"));
+        Assert.Equal(2, Count("susLogEntry WHERE ClientMessage = 'kept'"));
         Assert.Equal(1, Count("susLogs"));
     }
 
@@ -102,14 +104,21 @@ public class ServiceTests : IDisposable
     }
 
     [Fact]
-    public void AMissingTaskFolderIsLoggedAndOtherTasksStillImport()
+    public void FailuresAreLoggedAndOtherTasksAndLaterCyclesStillImport()
     {
         Db.Exec("INSERT INTO susLogTasks (susHost, susLogPath) VALUES ('web0', @p0), ('web1', @p1)", dir + "/nosuch", logs);
         WriteLog("ex1.log", Report1);
+        File.AppendAllText(Path.Combine(logs, "ex1.log"), "2026-12-01 10:10:00 192.0.2.13 GET /wutrack.bin"); // cut short while written
+        Db.Exec("RENAME TABLE susLogTasks TO susLogTasksAway"); // the first cycles find no tasks table
         Start();
-        WaitFor(() => Count("susLogEntry") == 1);
+        Thread.Sleep(4000);
+        Db.Exec("RENAME TABLE susLogTasksAway TO susLogTasks");
+        WaitFor(() => Count("susLogEntry") == 1 && !Directory.EnumerateFiles(dir + "/temp").Any());
+        Thread.Sleep(2000);
+        Assert.Equal(1, Count("susLogEntry"));
         string events = string.Join("\n", Directory.GetFiles(dir + "/app/eventlog", "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
         Assert.Contains("InstanceID: 3000", events);
+        Assert.Contains("InstanceID: 1400", events);
         Assert.Contains(dir + "/nosuch" + "System.IO.DirectoryNotFoundException", events);
     }
 }

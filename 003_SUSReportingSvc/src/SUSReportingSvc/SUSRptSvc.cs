@@ -115,7 +115,8 @@ namespace SUSReportingSvc
 			//
 			// tmCompLookup
 			//
-			this.tmCompLookup.Enabled = true;
+			// Started by GetSettings, as the settings allow, once the service starts.
+			this.tmCompLookup.Enabled = false;
 			this.tmCompLookup.Elapsed += new System.Timers.ElapsedEventHandler(this.tmCompLookup_Elapsed);
 			//
 			// dsNoCompName1
@@ -220,14 +221,21 @@ namespace SUSReportingSvc
 			tmSUSRptSvc.Stop();
 			tmSUSRptSvc.Enabled = false;
 
-			GetSettings();
-			// Copying must finish before GetFilesinDir so this cycle processes the newly copied
-			// logs.
-			GetFileTask();
-			GetFilesinDir();
-
-			tmSUSRptSvc.Enabled = true;
-			tmSUSRptSvc.Start();
+			// Restarted even when the cycle fails, e.g. while the database is unreachable, so a
+			// later cycle tries again.
+			try
+			{
+				GetSettings();
+				// Copying must finish before GetFilesinDir so this cycle processes the newly copied
+				// logs.
+				GetFileTask();
+				GetFilesinDir();
+			}
+			finally
+			{
+				tmSUSRptSvc.Enabled = true;
+				tmSUSRptSvc.Start();
+			}
 		}
 
 		private void tmCompLookup_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -373,6 +381,11 @@ namespace SUSReportingSvc
 						// Overwrite is on because a changed log must replace the copy from a
 						// previous cycle.
 						File.Copy(file, sTempFile, true);
+						// Its size and time are stored only once it is copied, so a failed copy is
+						// tried again at the next cycle and a changed log is read again only when
+						// it changes again.
+						if(dbUpdLogFile(sCompleteFileName, lnFileSize, lnFileDateTime) == 0)
+							dbInsNewLogFile(sCompleteFileName, lnFileSize, lnFileDateTime);
 					}
 				}
 			}
@@ -458,6 +471,9 @@ namespace SUSReportingSvc
 			// The whole file is read into memory at once.
 			TextReader rCurLog = new StreamReader(sFileName);
 			string Data = rCurLog.ReadToEnd();
+			// Closed at once, before any line is parsed, so no failure below leaves the file open
+			// and the delete or move can follow.
+			rCurLog.Close();
 
 			int i = 0, iSetFieldFlag = 0, iLogCount = 0;
 
@@ -483,22 +499,28 @@ namespace SUSReportingSvc
 					// are ignored.
 					if(s.IndexOf("wutrack.bin") != -1)
 					{
-						// ***** Write the data to a database table *****
-						GetIPFromLog(s);
-						// Fields are split from the undecoded line and only the query is decoded, so
-						// spaces decoded from %20 can neither shift the fields nor cut the query.
-						dtLogDate = GetDateFromLog(s);
-						dtLogTime = GetTimeFromLog(s);
-						string[] sLogData = s.Split();
-						GetSusEntries(ConvertASCII2Text(sLogData[iURIQueryField]), sFileName, idbLogFile);
-						iLogCount++;
+						try
+						{
+							// ***** Write the data to a database table *****
+							GetIPFromLog(s);
+							// Fields are split from the undecoded line and only the query is decoded, so
+							// spaces decoded from %20 can neither shift the fields nor cut the query.
+							dtLogDate = GetDateFromLog(s);
+							dtLogTime = GetTimeFromLog(s);
+							string[] sLogData = s.Split();
+							GetSusEntries(ConvertASCII2Text(sLogData[iURIQueryField]), sFileName, idbLogFile);
+							iLogCount++;
+						}
+						catch(Exception e)
+						{
+							// A line that fails to parse, such as one cut short, is logged and
+							// dropped, as a failed insert is, and the rest of the file is read.
+							WriteEvt(sFileName + " line " + i + ": " + e.Message, 1, 1400);
+						}
 					}
 				}
 			}
 
-			// Closed before the delete or move, which an open stream would block.
-			rCurLog.Close();
-			
 			if(bDelFile == true)
 			{
 				File.Delete(sFileName);
@@ -520,7 +542,10 @@ namespace SUSReportingSvc
 			foreach(string sParameter in sSUSURI.Split('&'))
 			{
 				// Each parameter is keyed by its first letter and its value starts at index 2, so
-				// "V=4.0" gives "4.0". A repeated key keeps the last value.
+				// "V=4.0" gives "4.0". A repeated key keeps the last value. An empty parameter, as
+				// from "&&" or a trailing "&", or a key alone gives no value and is skipped.
+				if(sParameter.Length < 2)
+					continue;
 				string sPrefix = strLeft(sParameter.ToUpper(), 1);
 
 				switch(sPrefix)
@@ -591,10 +616,9 @@ namespace SUSReportingSvc
 			this.daSUSLogs.Fill(CheckForFile);
 
 			int iIndex = CheckForFile.Tables[0].Rows.Count;
-			// An unknown name is registered and reported as new, which makes the caller copy it.
+			// An unknown name is reported as new, which makes the caller copy and register it.
 			if(iIndex == 0)
 			{
-				dbInsNewLogFile(sFileName, lnFileSize, lnFileDateTime);
 				return 0;
 			}
 			else
@@ -744,6 +768,31 @@ namespace SUSReportingSvc
 			}
 		}
 
+		private int dbUpdLogFile(string sFileName, long lnFileSize, long lnFileDateTime)
+		{
+			SqlCommand cmdUpdLogFile = new SqlCommand();
+			cmdUpdLogFile.Connection = conSql;
+			cmdUpdLogFile.CommandText = "update dbo.suslogs set susLogSize = @sSusLogSize, susLogDateTime = @sSusLogDate where susLogName = @sLogName";
+			cmdUpdLogFile.Parameters.Add("@sSusLogSize", lnFileSize);
+			cmdUpdLogFile.Parameters.Add("@sSusLogDate", lnFileDateTime);
+			cmdUpdLogFile.Parameters.Add("@sLogName", sFileName);
+			conSql.Open();
+			try
+			{
+				// The number of logs updated; 0 for a log not yet registered.
+				return cmdUpdLogFile.ExecuteNonQuery();
+			}
+			catch(Exception e)
+			{
+				WriteEvt(e.Message.ToString(), 1, 2400);
+				return -1;
+			}
+			finally
+			{
+				conSql.Close();
+			}
+		}
+
 		private void GetMissingCompNames()
 		{
 			try
@@ -814,6 +863,8 @@ namespace SUSReportingSvc
 				RegistryKey pRKSUSInfo = pRKBase.OpenSubKey(sReg, false);
 
 				byte[] bPingID = (byte[])pRKSUSInfo.GetValue("PingID");
+				pRKSUSInfo.Close();
+				pRKBase.Close();
 				for(int i=0; i < bPingID.Length; i++)
 				{
 					// A decimal value below 10 has one digit, so a "0" is prepended. Values 10–15
@@ -860,6 +911,8 @@ namespace SUSReportingSvc
 				string sRegCompName = @"SYSTEM\CurrentControlSet\Control\ComputerName\ActiveComputerName";
 				RegistryKey pRKCompName = pRKBase.OpenSubKey(sRegCompName, false);
 				sCompName = pRKCompName.GetValue("ComputerName").ToString();
+				pRKCompName.Close();
+				pRKBase.Close();
 			}
 			catch(Exception e)
 			{
