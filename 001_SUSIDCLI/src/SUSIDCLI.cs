@@ -6,7 +6,7 @@ namespace SUSIDCLI {
         /// <summary>
         /// This is the unsigned form of -10, the standard input selector for GetStdHandle.
         /// </summary>
-        private const uint STD_INPUT_HANDLE = 4294967286U; // -10
+        private const uint STD_INPUT_HANDLE = unchecked((uint)-10);
         private const uint ENABLE_LINE_INPUT = 0x0002;
         private const uint ENABLE_ECHO_INPUT = 0x0004; 
         static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
