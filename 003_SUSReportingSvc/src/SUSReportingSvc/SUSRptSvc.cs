@@ -674,18 +674,15 @@ namespace SUSReportingSvc
 			string sClientType, string sClientActivity, string sClientStatus, string sClientVersion,
 			string sClientLanguage, string sClientMessage, string sClientItem, string sErrCode, string sProxyTime)
 			{
-			// The time value carries the current date, because Convert.ToDateTime on a time-only
-			// field fills in today.
-			sLogDate = Convert.ToDateTime(sLogDate);
-			sLogTime = Convert.ToDateTime(sLogTime);
-			
 			SqlCommand cmdLogEntry = new SqlCommand("sp_insSUSLogEntry", conSql);
 			cmdLogEntry.CommandType = CommandType.StoredProcedure;
 
 			// bind the parameters
 			cmdLogEntry.Parameters.Add("@iSusLogFile", idbLogFile);
 			cmdLogEntry.Parameters.Add("@sLogDate", sLogDate);
-			cmdLogEntry.Parameters.Add("@sLogTime", Convert.ToDateTime(sLogTime));
+			// The time value carries the current date, because Convert.ToDateTime on a time-only
+			// field fills in today.
+			cmdLogEntry.Parameters.Add("@sLogTime", sLogTime);
 			cmdLogEntry.Parameters.Add("@sSUSID", sSusID);
 			cmdLogEntry.Parameters.Add("@sClientIP", sClientIP);
 			cmdLogEntry.Parameters.Add("@sClientType", sClientType);
